@@ -179,6 +179,8 @@ public class MenuSceneScript : MonoBehaviour
         gss.LoadPrefs();
         ReadPrefs();
 
+        // Back from a game, the menu shows the metal that was played.
+        if (returnFromGame) metalId = gameResultScore.metal_id;
         CheckHighScore();
         totalPoint = saveDataScript.saveData.TotalPoint;
         totalPointText.text = "POINT : " + totalPoint.ToString();
@@ -697,7 +699,7 @@ public class MenuSceneScript : MonoBehaviour
 
 
         // This uses the last game result, not the current selection. On a fresh menu shape_id is
-        // -1, so the mission branch is skipped.
+        // -1, so both branches are skipped.
         int metal_id = gameResultScore.metal_id;
         int shape_id = gameResultScore.shape_id;
 
@@ -721,7 +723,7 @@ public class MenuSceneScript : MonoBehaviour
             }
         }
         //timeAttack
-        if (gameMode == CommonConst.GlovalGameMode.GameMode.TIMEATTACK)
+        if (gameMode == CommonConst.GlovalGameMode.GameMode.TIMEATTACK && shape_id > -1)
         {
             List<float> rankTime = saveDataScript.GetTimeAttackResult(metal_id);
             for (int i = 0; i < rankTime.Count; i++)
@@ -742,6 +744,9 @@ public class MenuSceneScript : MonoBehaviour
             // timeAttackRankIndex was set.
             timeAttackRankMetalId = metal_id;
         }
+
+        // The result is applied once; a later mode choice only refreshes the view.
+        gameResultScore.shape_id = -1;
 
         // This refreshes the metal view, which also clears the shape selection. ShapeSelect then
         // selects the played shape again.

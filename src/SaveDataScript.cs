@@ -307,8 +307,9 @@ public class SaveDataScript : MonoBehaviour
     // セーブデータ読込
     public void LoadSaveData()
     {
-        // The result is ignored; on a failed key check saveData keeps its current contents.
-        DataLoad(SAVEDATA_ENCRYPT);  
+        // The result is ignored; on a failed key check saveData keeps its current contents, as it
+        // does when no save file has been written yet (the game scene opened first).
+        if(File.Exists(FilePath(true))) DataLoad(SAVEDATA_ENCRYPT);  
     }
 
     // 環境設定初期化
