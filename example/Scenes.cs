@@ -188,8 +188,9 @@ public static class Scenes
             s.maxValue = 100;
             return s;
         }
+        // LocaleDropdown runs from the start, so the title's language dropdown works before the panel opens.
         TMP_Dropdown locale = Dropdown("Locale Dropdown", panel);
-        Add<LocaleDropdown>(locale.gameObject, ("dropdown", locale));
+        Add<LocaleDropdown>(ctrl, ("dropdown", locale));
         var tabScrolls = new GameObject[3];
         var tabButtons = new GameObject[3];
         for (int i = 0; i < 3; i++)

@@ -1,0 +1,11 @@
+using Xunit;
+
+public class SmokeTests : Driver
+{
+    [Fact]
+    public void MenuOpens()
+    {
+        Open("MenuScene");
+        Assert.Contains("Material Text: Aluminium", Screen());
+    }
+}
