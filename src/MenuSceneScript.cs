@@ -190,6 +190,7 @@ public class MenuSceneScript : MonoBehaviour
         if (!returnFromGame)
         {
             //コンプ済み→未コンプ
+            metalId = metalDatas.MetalInfos.Length - 1;  // すべて開放済みなら最後の素材
             for (int i = 0; i < metalDatas.MetalInfos.Length; i++)
             {
                 if (!metalUnlocked[i])
