@@ -27,7 +27,7 @@ public class AdjustTimeScale : MonoBehaviour
 		}
 		else if(Input.GetAxis("Mouse ScrollWheel") < 0)
 		{
-			if(Time.timeScale >= 0.2f)Time.timeScale -= 0.1f;
+			if(Time.timeScale > 0.15f)Time.timeScale -= 0.1f;
             Time.fixedDeltaTime = 0.02f * Time.timeScale;
 
 			if(textMesh != null)textMesh.text = "Time Scale : " + Math.Round(Time.timeScale, 2);
