@@ -795,7 +795,8 @@ public class SandingMainMesh : MonoBehaviour
         ss.vIndex = 7;
         ss.forcePositionUpdate = true;
         sandArrayIndex = 0;
-        sandSelectButton.GetComponentInChildren<TMP_Text>().text = sandCaptionArray[sandArrayIndex];
+        // The button is hidden while the grit list is open, so its caption is searched inactive too.
+        sandSelectButton.GetComponentInChildren<TMP_Text>(true).text = sandCaptionArray[sandArrayIndex];
         OnSandSelectScroll(sandArrayIndex);
 
         // 床の角度を初期位置に戻して、ゲーム進行可能に
