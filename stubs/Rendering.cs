@@ -114,7 +114,6 @@ namespace UnityEngine
     public struct RaycastHit
     {
         public Collider collider;
-        public Vector3 point;
     }
 
     public struct LayerMask
@@ -152,7 +151,7 @@ namespace UnityEngine
                 if (Mathf.Abs(ray.origin.x - p.x) > Mathf.Abs(s.x) / 2 || Mathf.Abs(ray.origin.z - p.z) > Mathf.Abs(s.z) / 2) continue;
                 if (p.y + Mathf.Abs(s.y) / 2 <= top) continue;
                 top = p.y + Mathf.Abs(s.y) / 2;
-                hitInfo = new RaycastHit { collider = box, point = new Vector3(ray.origin.x, top, ray.origin.z) };
+                hitInfo = new RaycastHit { collider = box };
             }
             return hitInfo.collider != null;
         }
