@@ -44,7 +44,7 @@ public static class Commands
         if (words[0].Contains('='))
         {
             // Type.field.member=value: a control's value, as a click on it sets it.
-            for (int i = 1; i < path.Length - 1; i++) target = Get(target, path[i]);
+            for (int i = 1; i < path.Length - 1; i++) target = Field(target, path[i]).GetValue(target);
             SetMember(target, path[^1], words[0].Substring(words[0].IndexOf('=') + 1));
             return;
         }
@@ -74,12 +74,13 @@ public static class Commands
         throw new ArgumentException($"no active {typeName}");
     }
 
-    static object Get(object target, string name)
+    // A field of the object's class or of a base class, private ones included, as a scene file names it.
+    public static FieldInfo Field(object target, string name)
     {
         for (Type t = target.GetType(); t != null; t = t.BaseType)
         {
             FieldInfo f = t.GetField(name, Members | BindingFlags.DeclaredOnly);
-            if (f != null) return f.GetValue(target);
+            if (f != null) return f;
         }
         throw new MissingFieldException(target.GetType().Name, name);
     }
@@ -88,7 +89,11 @@ public static class Commands
     {
         PropertyInfo p = target.GetType().GetProperty(name, Members);
         if (p != null) p.SetValue(target, Convert(value, p.PropertyType));
-        else target.GetType().GetField(name, Members).SetValue(target, Convert(value, target.GetType().GetField(name, Members).FieldType));
+        else
+        {
+            FieldInfo f = Field(target, name);
+            f.SetValue(target, Convert(value, f.FieldType));
+        }
     }
 
     static object Convert(string s, Type type)

@@ -2,7 +2,6 @@
 // serialized fields, and blank placeholder art (no files).
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using EasyTransition;
 using TMPro;
 using UnityEngine;
@@ -328,12 +327,6 @@ public static class Scenes
 
     static void SetFields(object target, params (string field, object value)[] fields)
     {
-        foreach ((string field, object value) in fields)
-        {
-            FieldInfo f = null;
-            for (Type t = target.GetType(); f == null && t != null; t = t.BaseType)
-                f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            (f ?? throw new MissingFieldException(target.GetType().Name, field)).SetValue(target, value);
-        }
+        foreach ((string field, object value) in fields) Commands.Field(target, field).SetValue(target, value);
     }
 }

@@ -3,7 +3,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using TMPro;
 using UnityEngine;
 using Xunit;
@@ -57,13 +56,5 @@ public abstract class Driver : IDisposable
 
     protected static string TextOf(string objectName) => GameObject.Find(objectName).GetComponent<TMP_Text>().text;
 
-    protected static T Get<T>(object target, string field)
-    {
-        for (Type t = target.GetType(); t != null; t = t.BaseType)
-        {
-            FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (f != null) return (T)f.GetValue(target);
-        }
-        throw new MissingFieldException(target.GetType().Name, field);
-    }
+    protected static T Get<T>(object target, string field) => (T)Commands.Field(target, field).GetValue(target);
 }

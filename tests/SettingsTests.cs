@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Text;
 using LitJson;
 using TMPro;
@@ -42,7 +41,7 @@ public class SettingsTests : Driver
     static SaveDataScript NewSaveData() => new GameObject("Save Data").AddComponent<SaveDataScript>();
 
     static void Set(object target, string field, object value)
-        => target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(target, value);
+        => Commands.Field(target, field).SetValue(target, value);
 
     static PauseMenuScript BuildPauseMenu()
     {
