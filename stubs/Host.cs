@@ -14,6 +14,7 @@ namespace UnityEngine
     {
         internal static readonly List<GameObject> objects = new List<GameObject>();
         static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>();
+        static readonly Dictionary<(Type, string), MethodInfo> messages = new Dictionary<(Type, string), MethodInfo>();
         static readonly List<Object> pendingDestroy = new List<Object>();
         static readonly List<Stack<IEnumerator>> routines = new List<Stack<IEnumerator>>();
         static readonly List<MonoBehaviour> routineOwners = new List<MonoBehaviour>();
@@ -142,9 +143,13 @@ namespace UnityEngine
         // Calls a message method by name, as Unity does; exceptions go to the console and the loop goes on.
         internal static void Call(MonoBehaviour mb, string method)
         {
-            MethodInfo m = null;
-            for (Type t = mb.GetType(); m == null && t != typeof(MonoBehaviour); t = t.BaseType)
-                m = t.GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
+            // Looked up once a type, not every frame.
+            if (!messages.TryGetValue((mb.GetType(), method), out MethodInfo m))
+            {
+                for (Type t = mb.GetType(); m == null && t != typeof(MonoBehaviour); t = t.BaseType)
+                    m = t.GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
+                messages[(mb.GetType(), method)] = m;
+            }
             if (m == null) return;
             try
             {
