@@ -29,6 +29,15 @@ public class GameStartFinishScript : MonoBehaviour
     void Update()
     {
         if (!isCounting) return;
+        // Back in the set-up (Return in training), the countdown stops and its panel hides.
+        if (smm.gameStatus == CommonConst.GlovalGameStatus.GameStatus.SETUP)
+        {
+            isCounting = false;
+            smm.gameStartPanel.SetActive(false);
+            return;
+        }
+        // Counts only from READY: paused, it waits for the panel to close.
+        if (smm.gameStatus != CommonConst.GlovalGameStatus.GameStatus.READY) return;
 
         countTime += Time.deltaTime;
         if (countTime < 0f) return;

@@ -178,6 +178,8 @@ public class MenuSceneScript : MonoBehaviour
         gss.onChangePrefs.AddListener(ReadPrefs);
         gss.LoadPrefs();
         ReadPrefs();
+        // LoadPrefs selects the saved language, so the locale read in Awake is read again.
+        locale = LocalizationSettings.SelectedLocale;
 
         // Back from a game, the menu shows the metal that was played.
         if (returnFromGame) metalId = gameResultScore.metal_id;

@@ -132,6 +132,7 @@ public class SandingMainMesh : MonoBehaviour
     public GameSettingsScript gss;   // 設定画面
     public CommonConst.GlovalGameMode.GameMode gameMode;    // ゲームモードステータス
     public CommonConst.GlovalGameStatus.GameStatus gameStatus;  // ゲームステータス
+    CommonConst.GlovalGameStatus.GameStatus statusBeforePause;  // ポーズ前のステータス
 
     // test
     public TMP_Text debugText;  // デバッグ表示
@@ -758,7 +759,9 @@ public class SandingMainMesh : MonoBehaviour
         menuSceneScript.gameResultScore.shape_id = meshIndex;
         menuSceneScript.gameResultScore.height = metalThickness;
         menuSceneScript.gameResultScore.differ = metalDiffer;
-        menuSceneScript.gameResultScore.time = remainTime;
+        // Only a finished time attack is ranked: a given-up one hands on a time that places nowhere.
+        bool unfinishedTimeAttack = gameMode == CommonConst.GlovalGameMode.GameMode.TIMEATTACK && gameStatus != CommonConst.GlovalGameStatus.GameStatus.FINISH;
+        menuSceneScript.gameResultScore.time = unfinishedTimeAttack ? float.MaxValue : remainTime;
         menuSceneScript.gameResultScore.guide = guideNum;
         menuSceneScript.returnFromGame = true;
     }
@@ -766,6 +769,8 @@ public class SandingMainMesh : MonoBehaviour
     // リトライボタン
     public void OnRetryButton()
     {
+        // UI復活（OnFinishPolishで隠したままにしない）
+        uiPanel.GetComponent<RectMask2D>().padding = new Vector4(0, 0, 0, 0);
         OnResetButton();
     }
 
@@ -1135,6 +1140,7 @@ public class SandingMainMesh : MonoBehaviour
             return;
         }
         gameSettingsPanel.SetActive(true);
+        statusBeforePause = gameStatus;
         gameStatus = CommonConst.GlovalGameStatus.GameStatus.PAUSE;
         // The listener is added each time the panel opens and removed in ClosePausePanel, so it
         // fires once per pause.
@@ -1144,8 +1150,8 @@ public class SandingMainMesh : MonoBehaviour
 
     private void ClosePausePanel()
     {
-        // Closing always sets the state to PLAYING, even if the panel was opened in another state.
-        gameStatus = CommonConst.GlovalGameStatus.GameStatus.PLAYING;
+        // Closing returns to the state the game had when the panel opened.
+        gameStatus = statusBeforePause;
         gss.onCloseSettings.RemoveListener(ClosePausePanel);
         gameSettingsPanel.SetActive(false);
     }

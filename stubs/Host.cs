@@ -181,7 +181,8 @@ namespace UnityEngine
         }
 
         // Runs a coroutine to its next yield; false when it has ended. A yielded IEnumerator (an
-        // operation) is waited on from the next frame; anything else waits one frame.
+        // operation) runs at once as a nested routine, so a done one goes straight on; anything
+        // else waits one frame.
         static bool Advance(Stack<IEnumerator> stack)
         {
             while (stack.Count > 0)
@@ -200,7 +201,11 @@ namespace UnityEngine
                     Console.Error.WriteLine(e);
                     return false;
                 }
-                if (top.Current is IEnumerator nested) stack.Push(nested);
+                if (top.Current is IEnumerator nested)
+                {
+                    stack.Push(nested);
+                    continue;
+                }
                 return true;
             }
             return false;

@@ -1,5 +1,7 @@
 // Stand-ins for the Unity packages the scripts use: URP camera data (UnityEngine.Rendering.Universal),
 // the bloom volume (UnityEngine.Rendering), Localization and the Input System's pointer.
+using System;
+using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine.Rendering
@@ -36,7 +38,7 @@ namespace UnityEngine.Localization.Settings
     public static class LocalizationSettings
     {
         static Locale selected;
-        public static object InitializationOperation => null;
+        public static IEnumerator InitializationOperation => Array.Empty<object>().GetEnumerator();
         public static LocalesProvider AvailableLocales { get; private set; } = new LocalesProvider();
 
         public static Locale SelectedLocale

@@ -98,6 +98,12 @@ public class GameTests : Driver
         Assert.Equal("TARGET: 2.5", TextOf("Target Thick Text"));
         Do("wait 3");
         Assert.Equal(Status.PLAYING, Smm.gameStatus);
+
+        // Return during the countdown goes back to the set-up, where the countdown stops.
+        Do("SandingMainMesh.OnResetButton", "wait 1", "SandingMainMesh.OnReturnMenuButton", "wait 4");
+        Assert.Equal(Status.SETUP, Smm.gameStatus);
+        Assert.True(Shown("Reset Panel"));
+        Assert.False(Shown("Game Start Panel"));
     }
 
     [Fact]
@@ -273,6 +279,10 @@ public class GameTests : Driver
         Assert.Equal(Status.FINISH, Smm.gameStatus);
         Assert.Equal("THICKNESS : 0\nDIFFERENCE : -5000\nTIME : 0\nGUIDE : 1000\nTOTAL : -4000\nTARGET FAILED", TextOf("Finish Text"));
         Assert.Equal(-4000, Saved().GetProperty("TotalPoint").GetInt32());
+        // Closing the pause panel returns to the finish; it does not finish (and charge) again.
+        Do("SandingMainMesh.ShowPausePanel", "GameSettingsScript.OnClose", "wait 1");
+        Assert.Equal(Status.FINISH, Smm.gameStatus);
+        Assert.Equal(-4000, Saved().GetProperty("TotalPoint").GetInt32());
         Do("SandingMainMesh.OnReturnMenuButton");
         Assert.Equal(Status.SETUP, Smm.gameStatus);
         Assert.True(Shown("Reset Panel"));
@@ -300,7 +310,7 @@ public class GameTests : Driver
     }
 
     [Fact]
-    public void TimeAttackFinishSliderIsGameOverWithoutPoints()
+    public void TimeAttackFinishSliderIsGameOverWithoutPointsOrRanking()
     {
         StartFromMenu(1);
         Do("FinishSliderScript.slider.value=1");
@@ -308,6 +318,8 @@ public class GameTests : Driver
         Assert.Equal("GAME OVER\nSCORE : -5000", TextOf("Gameover Text"));
         Assert.Equal("Game Over", Smm.audioSystem.clip.name);
         Assert.Equal(0, Saved().GetProperty("TotalPoint").GetInt32());
+        Do("wait 1", "SandingMainMesh.OnReturnMenuButton", "wait 2");
+        Assert.Equal("RANKING\n<1> ----\n<2> ----\n<3> ----\n<4> ----\n<5> ----\n", TextOf("High Score Text"));
     }
 
     [Theory]
@@ -334,7 +346,7 @@ public class GameTests : Driver
     }
 
     [Fact]
-    public void PauseStopsTimerAndClosingResumesPlay()
+    public void PauseStopsTimerAndClosingReturnsToTheStateBefore()
     {
         StartFromMenu(0);
         Do("SandingMainMesh.ShowPausePanel");
@@ -348,6 +360,14 @@ public class GameTests : Driver
         Do("SandingMainMesh.ShowPausePanel", "GameSettingsScript.OnClose");
         Assert.Equal(Status.PLAYING, Smm.gameStatus);
         Assert.False(Shown("Settings Panel"));
+
+        // Paused during the countdown, the game waits until the panel closes, then counts on.
+        Do("SandingMainMesh.OnRetryButton", "wait 1", "SandingMainMesh.ShowPausePanel", "wait 5");
+        Assert.Equal(Status.PAUSE, Smm.gameStatus);
+        Do("GameSettingsScript.OnClose");
+        Assert.Equal(Status.READY, Smm.gameStatus);
+        Do("wait 4");
+        Assert.Equal(Status.PLAYING, Smm.gameStatus);
     }
 
     [Fact]
@@ -357,6 +377,7 @@ public class GameTests : Driver
         float[] first = Heights();
         Do("FinishSliderScript.slider.value=1", "SandingMainMesh.OnRetryButton");
         Assert.False(Shown("Finish Panel"));
+        Assert.Equal(0f, Smm.uiPanel.GetComponent<RectMask2D>().padding.x);
         Assert.Equal(121, Heights().Length);
         Assert.NotEqual(first, Heights());
         Do("wait 6");

@@ -213,6 +213,16 @@ public class SettingsTests : Driver
         Assert.Equal(("Japanese (ja)", 1, 1), (LocalizationSettings.SelectedLocale.name, sub.value, Saved().LOCALE_INDEX));
         Do($"{G}.subLocaleDropdown.value=0", $"{G}.OnSubLocaleChange 0");
         Assert.Equal(("English (en)", 0, 0), (LocalizationSettings.SelectedLocale.name, locale.value, Saved().LOCALE_INDEX));
+
+        // A restart on the same data opens in the language chosen last.
+        Do($"{G}.localeDropdown.value=1", $"{G}.OnLocaleChange 1");
+        EngineHost.Reset();
+        Open("MenuScene");
+        gss = Find<GameSettingsScript>();
+        locale = Get<TMP_Dropdown>(gss, "localeDropdown");
+        sub = Get<TMP_Dropdown>(gss, "subLocaleDropdown");
+        Assert.Equal(("Japanese (ja)", 1, 1), (LocalizationSettings.SelectedLocale.name, locale.value, sub.value));
+        Assert.Equal("アルミニウム", TextOf("Material Text"));
     }
 
     [Fact]
