@@ -3,6 +3,8 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Text;
+using LitJson;
 using TMPro;
 using UnityEngine;
 using Xunit;
@@ -57,4 +59,11 @@ public abstract class Driver : IDisposable
     protected static string TextOf(string objectName) => GameObject.Find(objectName).GetComponent<TMP_Text>().text;
 
     protected static T Get<T>(object target, string field) => (T)Commands.Field(target, field).GetValue(target);
+
+    // The save file, decrypted as SaveDataScript reads it.
+    protected SaveDataScript.SaveData SavedFile()
+    {
+        byte[] bytes = Find<SaveDataScript>().AesDecrypt(File.ReadAllBytes(Path.Combine(dataPath, "savedata.dat")));
+        return JsonMapper.ToObject<SaveDataScript.SaveData>(Encoding.UTF8.GetString(bytes));
+    }
 }

@@ -1,8 +1,5 @@
 using System;
-using System.IO;
 using System.Linq;
-using System.Text;
-using System.Text.Json;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -46,12 +43,6 @@ public class GameTests : Driver
     static bool Shown(string name) => GameObject.Find(name) != null;
 
     static AudioSource Sound(string clip) => Smm.gameObject.GetComponents<AudioSource>().First(s => s.clip.name == clip);
-
-    JsonElement Saved()
-    {
-        byte[] bytes = Find<SaveDataScript>().AesDecrypt(File.ReadAllBytes(Path.Combine(dataPath, "savedata.dat")));
-        return JsonDocument.Parse(Encoding.UTF8.GetString(bytes)).RootElement;
-    }
 
     [Fact]
     public void StartFromMenuBuildsRustyPlateAndCountsDownToPlaying()
@@ -267,7 +258,7 @@ public class GameTests : Driver
         Assert.Equal(Status.GAMEOVER, Smm.gameStatus);
         Assert.Equal("GAME OVER\nSCORE : -5000", TextOf("Gameover Text"));
         Assert.Equal("POINT : -5000", TextOf("Total Point Text"));
-        Assert.Equal(-5000, Saved().GetProperty("TotalPoint").GetInt32());
+        Assert.Equal(-5000, SavedFile().TotalPoint);
     }
 
     [Fact]
@@ -278,11 +269,11 @@ public class GameTests : Driver
         Do("wait 2");
         Assert.Equal(Status.FINISH, Smm.gameStatus);
         Assert.Equal("THICKNESS : 0\nDIFFERENCE : -5000\nTIME : 0\nGUIDE : 1000\nTOTAL : -4000\nTARGET FAILED", TextOf("Finish Text"));
-        Assert.Equal(-4000, Saved().GetProperty("TotalPoint").GetInt32());
+        Assert.Equal(-4000, SavedFile().TotalPoint);
         // Closing the pause panel returns to the finish; it does not finish (and charge) again.
         Do("SandingMainMesh.ShowPausePanel", "GameSettingsScript.OnClose", "wait 1");
         Assert.Equal(Status.FINISH, Smm.gameStatus);
-        Assert.Equal(-4000, Saved().GetProperty("TotalPoint").GetInt32());
+        Assert.Equal(-4000, SavedFile().TotalPoint);
         Do("SandingMainMesh.OnReturnMenuButton");
         Assert.Equal(Status.SETUP, Smm.gameStatus);
         Assert.True(Shown("Reset Panel"));
@@ -317,7 +308,7 @@ public class GameTests : Driver
         Assert.Equal(Status.GAMEOVER, Smm.gameStatus);
         Assert.Equal("GAME OVER\nSCORE : -5000", TextOf("Gameover Text"));
         Assert.Equal("Game Over", Smm.audioSystem.clip.name);
-        Assert.Equal(0, Saved().GetProperty("TotalPoint").GetInt32());
+        Assert.Equal(0, SavedFile().TotalPoint);
         Do("wait 1", "SandingMainMesh.OnReturnMenuButton", "wait 2");
         Assert.Equal("RANKING\n<1> ----\n<2> ----\n<3> ----\n<4> ----\n<5> ----\n", TextOf("High Score Text"));
     }
@@ -342,7 +333,7 @@ public class GameTests : Driver
             Assert.Equal("THICKNESS : 0\nDIFFERENCE : -5000\nTIME : 4492\nGUIDE : 1000\nTOTAL : 492\nTARGET FAILED", TextOf("Finish Text"));
             Assert.Equal("POINT : 492", TextOf("Total Point Text"));
         }
-        Assert.Equal(points, Saved().GetProperty("TotalPoint").GetInt32());
+        Assert.Equal(points, SavedFile().TotalPoint);
     }
 
     [Fact]
@@ -386,7 +377,7 @@ public class GameTests : Driver
         int total = Smm.totalScore;
         Do("SandingMainMesh.OnReturnMenuButton", "wait 1");
         Assert.True(Find<MenuSceneScript>().returnFromGame);
-        Assert.Equal(total, Saved().GetProperty("HighScores")[0][0].GetProperty("score").GetInt32());
+        Assert.Equal(total, SavedFile().HighScores[0][0].score);
         Assert.Equal("HIGH SCORE:" + total, TextOf("High Score Text"));
     }
 

@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Text;
-using LitJson;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -281,11 +279,5 @@ public class MenuTests : Driver
     {
         AudioSource source = Get<AudioSource>(Find<UiSoundScript>(), "audioSource");
         return source.isPlaying ? source.clip.name : "";
-    }
-
-    SaveDataScript.SaveData SavedFile()
-    {
-        byte[] bytes = Find<SaveDataScript>().AesDecrypt(File.ReadAllBytes(Path.Combine(dataPath, "savedata.dat")));
-        return JsonMapper.ToObject<SaveDataScript.SaveData>(Encoding.UTF8.GetString(bytes));
     }
 }
