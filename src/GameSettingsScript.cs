@@ -111,6 +111,7 @@ public class GameSettingsScript : MonoBehaviour
 		sparkToggle.isOn = sds.gamePrefs.SPARK_ENABLE;
 		muteSandToggle.isOn = sds.gamePrefs.SAND_MUTE;
 		muteUiToggle.isOn = sds.gamePrefs.SE_MUTE;
+		fullScreenToggle.isOn = sds.gamePrefs.FULL_SCREEN;
 		showFpsToggle.isOn = sds.gamePrefs.SHOW_FPS;
 
 		antialiasDropdown.value = sds.gamePrefs.ANTIALIAS_INDEX;

@@ -320,9 +320,9 @@ public class MenuSceneScript : MonoBehaviour
     public void OnShapeButton(int sid)
     {
         shapeId = sid;
-        // A click sound plays only for real shapes above index 0. The -1 reset from MetalSelect
+        // A click sound plays for every real shape, index 0 too. The -1 reset from MetalSelect
         // stays silent.
-        if (shapeId > 0)
+        if (shapeId > -1)
         {
             uiSound.PlaySound(0);
         }

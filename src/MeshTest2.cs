@@ -31,7 +31,7 @@ public class MeshTest2 : MonoBehaviour
     public List<int> CreateMetalMesh(float metalThickness, float metalRoughness,
                                      int meshIndex, int materialIndex)//削る高さ、削るオフセット
     {
-        distMesh = new Mesh();
+        if (distMesh != null) Destroy(distMesh);     //前のコピーを破棄
         // The mesh is copied so that edits go to a separate mesh and the base asset in the array
         // stays unchanged.
         distMesh = MeshCopy(baseMeshes[meshIndex]);      //一回baseMeshをコピーしないと変形する

@@ -77,6 +77,8 @@ public class PauseMenuScript : MonoBehaviour
         sparkToggle.isOn = sds.gamePrefs.SPARK_ENABLE;
         muteSandToggle.isOn = sds.gamePrefs.SAND_MUTE;
         muteUiToggle.isOn = sds.gamePrefs.SE_MUTE;
+        fullScreenToggle.isOn = sds.gamePrefs.FULL_SCREEN;
+        showFpsToggle.isOn = sds.gamePrefs.SHOW_FPS;
         // -1 means no resolution has been saved yet, and the dropdown is then left at its default.
         if (sds.gamePrefs.RESOLUTION_INDEX > -1)
         {

@@ -53,6 +53,7 @@ public class SandingMainMesh : MonoBehaviour
     public GameObject gameoverPanel;    // ゲームオーバーパネル
     public GameObject finishPanel;   // ゲームフィニッシュパネル
     public TMP_Text finishText; // フィニッシュ時の獲得ポイント表示テキスト
+    GameObject[] missionScoreObjects;  // MissionScoreタグのオブジェクト（最初の検索で保持）
 
     // parameters
     public Texture2D sandTexture;   // サンドペーパーの塗布テクスチャ
@@ -659,7 +660,7 @@ public class SandingMainMesh : MonoBehaviour
 
         // 音を鳴らす
         audioSystem.clip = clipGameFinish;
-        audioSystem.Play();
+        if (!muteSE) { audioSystem.Play(); }
 
         // ポイント表示
         if(gameMode == CommonConst.GlovalGameMode.GameMode.MISSION)
@@ -700,7 +701,7 @@ public class SandingMainMesh : MonoBehaviour
 
         // 音を鳴らす
         audioSystem.clip = clipGameOver;
-        audioSystem.Play();
+        if (!muteSE) { audioSystem.Play(); }
 
         // ポイント計算
         totalScore = failScore;
@@ -1272,9 +1273,10 @@ public class SandingMainMesh : MonoBehaviour
     // MissionScoreのタグが付与されたオブジェクトの表示をゲームモードに合わせて切り替える
     private void HideScores()
     {
-        GameObject[] gObjectList = GameObject.FindGameObjectsWithTag("MissionScore");
-        // FindGameObjectsWithTag only finds active objects. Once hidden, these score items cannot
-        // be found again to show them, and free mode leaves them unchanged.
+        // FindGameObjectsWithTag only finds active objects, so the items found the first time are
+        // kept to show them again once hidden. Free mode leaves them unchanged.
+        if (missionScoreObjects == null) missionScoreObjects = GameObject.FindGameObjectsWithTag("MissionScore");
+        GameObject[] gObjectList = missionScoreObjects;
         if (gameMode == CommonConst.GlovalGameMode.GameMode.TIMEATTACK)
         {
             foreach (GameObject gameObject in gObjectList)

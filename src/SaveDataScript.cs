@@ -139,13 +139,16 @@ public class SaveDataScript : MonoBehaviour
     // データ読み込みに失敗した場合、falseを返す
     private bool DataLoad(bool isEncrypted)
     {
-        // Only the key check yields false; exceptions from reading or decrypting reach the caller.
+        // The key check and a failed decryption (a damaged or truncated file) yield false;
+        // exceptions from reading reach the caller.
         bool dataValid = false;
         if(isEncrypted)
         {
             using (FileStream fs = new FileStream(FilePath(true), FileMode.Open, FileAccess.Read)){
                 byte[] cryptBytes = System.IO.File.ReadAllBytes(FilePath(true));
-                byte[] decryptBytes = AesDecrypt(cryptBytes);
+                byte[] decryptBytes;
+                try { decryptBytes = AesDecrypt(cryptBytes); }
+                catch (CryptographicException) { return false; }
                 string loadJson = System.Text.Encoding.UTF8.GetString(decryptBytes);
 
                 if(CheckSaveData(loadJson))
@@ -291,11 +294,12 @@ public class SaveDataScript : MonoBehaviour
     {
         if(File.Exists(FilePath(true)))
         {
-            // A failed key check rebuilds defaults in memory only; they are written when the next
-            // setter saves.
+            // A failed load rebuilds the defaults and writes them at once, so the game scene, which
+            // reads the file, does not save over it from an empty saveData.
             if(!DataLoad(SAVEDATA_ENCRYPT) )
             {
                 ScoreDataCreate(metalNum, shapeNum);
+                DataSave(SAVEDATA_ENCRYPT);
             }
         }else{
             // A new file is written at once.
@@ -332,12 +336,13 @@ public class SaveDataScript : MonoBehaviour
     // ファイルパス
     private static string FilePath(bool isSaveData)
     {
-        // Both files live under Application.dataPath. The save extension follows SAVEDATA_ENCRYPT,
+        // Both files live under Application.persistentDataPath, which stays writable where the
+        // application folder is read-only or packed. The save extension follows SAVEDATA_ENCRYPT,
         // so switching it reads and writes a different file.
         string dataPath = "";
 
         // データファイル格納フォルダ
-        dataPath = Application.dataPath;
+        dataPath = Application.persistentDataPath;
         string path;
         if(isSaveData){
             // セーブデータ
@@ -485,9 +490,9 @@ public class SaveDataScript : MonoBehaviour
     /// <returns>暗号化されたバイト列</returns>
     public byte[] AesEncrypt(byte[] byteText)
     {
-        var aesMng = GetAesManager();
+        using var aesMng = GetAesManager();
         // 暗号化
-        ICryptoTransform enc = aesMng.CreateEncryptor();
+        using ICryptoTransform enc = aesMng.CreateEncryptor();
         // バイナリ暗号化
         byte[] encrypted = enc.TransformFinalBlock(byteText, 0, byteText.Length);
 
@@ -501,9 +506,9 @@ public class SaveDataScript : MonoBehaviour
     /// <returns>復号されたバイト列</returns>
     public byte[] AesDecrypt(byte[] byteText)
     {
-        var aesMng = GetAesManager();
+        using var aesMng = GetAesManager();
         //復号
-        ICryptoTransform dec = aesMng.CreateDecryptor();
+        using ICryptoTransform dec = aesMng.CreateDecryptor();
         // A damaged file or a different key usually fails here with CryptographicException on the
         // padding check.
         byte[] decrypted = dec.TransformFinalBlock(byteText, 0, byteText.Length);

@@ -26,7 +26,7 @@ namespace UnityEngine
     {
         public static string version { get; internal set; } = "";
 
-        public static string dataPath
+        public static string persistentDataPath
         {
             get
             {

@@ -225,7 +225,7 @@ namespace UnityEngine
                 c.gameObject.components.Remove(c);
                 return;
             }
-            var go = (GameObject)obj;
+            if (obj is not GameObject go) { obj.destroyed = true; return; }  // an asset, such as a Mesh
             foreach (Transform child in go.transform.children.ToArray()) DestroyNow(child.gameObject);
             go.transform.parent?.children.Remove(go.transform);
             foreach (Component comp in go.components) comp.destroyed = true;

@@ -76,9 +76,12 @@ public class GameTests : Driver
         Open("SandingMainScene2");
         Assert.Equal(Status.SETUP, Smm.gameStatus);
         Assert.True(Shown("Reset Panel"));
+        Assert.False(Shown("Total Score Text"));
         Do("SandingMainMesh.thickDropdown.value=1", "SandingMainMesh.targetThickDropdown.value=1", "SandingMainMesh.rustDropdown.value=2",
-            "SandingMainMesh.materialDropdown.value=1", "SandingMainMesh.timerInputField.text=90", "SandingMainMesh.OnResetButton");
+            "SandingMainMesh.materialDropdown.value=1", "SandingMainMesh.timerInputField.text=90", "SandingMainMesh.gameModeDropdown.value=0",
+            "SandingMainMesh.OnResetButton");
         Assert.False(Shown("Reset Panel"));
+        Assert.True(Shown("Total Score Text"));
         Assert.Equal(Status.SETUP, Smm.gameStatus);
         Do("wait 0.02");
         Assert.Equal(Status.READY, Smm.gameStatus);

@@ -258,18 +258,22 @@ public class SettingsTests : Driver
         Assert.Equal(900, b.GetHighScoreResult(1, 2).score);
     }
 
-    [Fact]
-    public void SaveFileFailingTheKeyCheckGivesDefaults()
+    [Theory]
+    [InlineData("{\"Total\":5}", 0)]
+    [InlineData("{\"TotalPoint\":5}", 5)]
+    public void SaveFileFailingTheKeyCheckOrTruncatedGivesDefaultsAndIsRewritten(string json, int cut)
     {
         var sds = NewSaveData();
         Directory.CreateDirectory(dataPath);
-        File.WriteAllBytes(SaveFile, sds.AesEncrypt(Encoding.UTF8.GetBytes("{\"Total\":5}")));
+        byte[] bytes = sds.AesEncrypt(Encoding.UTF8.GetBytes(json));
+        File.WriteAllBytes(SaveFile, bytes[..^cut]);
         Open("MenuScene");
         Assert.Contains("Total Point Text: POINT : 0", Screen());
         sds = Find<SaveDataScript>();
         Assert.Equal(new[] { true, false, false }, sds.GetMetalUnlocked());
         Assert.Equal(-100000, sds.GetHighScoreResult(2, 7).score);
         Assert.Equal(Enumerable.Repeat(10000f, 10), sds.GetTimeAttackResult(2));
+        Assert.Equal(3, SavedFile().HighScores.Count);
     }
 
     [Fact]
@@ -290,8 +294,9 @@ public class SettingsTests : Driver
     [Fact]
     public void PauseMenuLoadsPrefsAndAppliesAntialiasResolutionAndClose()
     {
-        WritePrefs("{\"MASTER_VOL\":100.0,\"SE_VOL\":100.0,\"SAND_VOL\":10.0,\"RESOLUTION_INDEX\":1}");
+        WritePrefs("{\"MASTER_VOL\":100.0,\"SE_VOL\":100.0,\"SAND_VOL\":10.0,\"RESOLUTION_INDEX\":1,\"FULL_SCREEN\":true,\"SHOW_FPS\":true}");
         PauseMenuScript menu = BuildPauseMenu();
+        Assert.True(Get<Toggle>(menu, "fullScreenToggle").isOn && Get<Toggle>(menu, "showFpsToggle").isOn);
         Assert.Equal(-20f, Mixer(menu, "SandSE"), 3);
         Assert.Equal(0f, Mixer(menu, "UISE"));
         Assert.Equal(10f, Get<Slider>(menu, "sandVolume").value);
