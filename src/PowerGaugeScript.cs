@@ -27,7 +27,7 @@ public class PowerGaugeScript : MonoBehaviour
     public void SetValue(float val)
     {
         // Input is clamped, so 1.5 shows full and -0.2 shows empty.
-        levelValue = Mathf.Clamp01(val); ;
+        levelValue = Mathf.Clamp01(val);
         Vector2 size = maskTransform.sizeDelta;
         size.x = levelValue * maskWidthMax;
         maskTransform.sizeDelta = size;

@@ -20,7 +20,7 @@ public class RustCubeScript : MonoBehaviour
     {
         // Using .material gives this object its own material instance, so the flash stays on this
         // marker alone.
-        sourceColor = (Color32)GetComponent<Renderer>().material.color;
+        sourceColor = GetComponent<Renderer>().material.color;
         targetColor = new Color32(255, 0, 0, 255);
 
         isChangeColor = false;

@@ -293,7 +293,7 @@ public class SandingMainMesh : MonoBehaviour
             powerGauge.SetValue(sandPower);
 
             // 削る動作
-            var mousePosition = (Vector3)(sandingCursor); // マウスの位置
+            Vector3 mousePosition = sandingCursor; // マウスの位置
             // 動作が認められたら
             if (Vector3.Distance(mousePosition, lastMousePosition) > 0)
             {
@@ -515,7 +515,7 @@ public class SandingMainMesh : MonoBehaviour
             // Only vertices within sandBiteHeight of the highest point in the patch are cut, so a
             // coarse grit reaches deeper. At grit #120, 38 * 0.001 = 0.038 and the bite is 0.038 /
             // 4 = 0.0095.
-            if (ceil - vert.y < (sandBiteHeight * 1f))  // 調光区分の最高値から対象までの高さを計算
+            if (ceil - vert.y < sandBiteHeight)  // 調光区分の最高値から対象までの高さを計算
             {
                 // Y軸回転の逆行列を使用して、中心からの相対位置を回転
                 float x = (vert.x - centerTopVector.x) * Mathf.Cos(-rad) - (vert.z - centerTopVector.z) * Mathf.Sin(-rad);
@@ -544,11 +544,11 @@ public class SandingMainMesh : MonoBehaviour
                     color = sandTexture.GetPixel(0, 0);
                 }
                 // The red channel, from 0 to 1, scales how much this vertex is cut.
-                float scrap = (float)color.r / 255f;
+                float scrap = color.r / 255f;
                 // パワー調整
                 float depth = Mathf.Pow(ConRandom(metalSoftness, 0.01f, 1.0f, 3), 2);
                 // 計算後の値を設定
-                float power = depth * (sandActualRoughness - ((ceil - vert.y) * UnityEngine.Random.Range(0f, 1f))) * (float)scrap * sandPower;
+                float power = depth * (sandActualRoughness - ((ceil - vert.y) * UnityEngine.Random.Range(0f, 1f))) * scrap * sandPower;
                 vert.y -= power;
                 // Sparks and vibration fire only for cuts above 0.001, so fine grits and light
                 // pressure stay quiet.
@@ -1041,7 +1041,7 @@ public class SandingMainMesh : MonoBehaviour
         arrayTemp = new float[] { 0.005f, 0.003f, 0.002f };
         targetDiffer = arrayTemp[targetDifferDropdown.value];
         arrayTemp = new float[] { 0.8f, 0.5f, 0.2f };
-        metalSoftness = arrayTemp[hardnessDropdown.value] * 1f;
+        metalSoftness = arrayTemp[hardnessDropdown.value];
         // Throws FormatException if the timer field is not a valid number.
         timerSecond = float.Parse(timerInputField.text);
     }
@@ -1053,7 +1053,7 @@ public class SandingMainMesh : MonoBehaviour
         sandRoughness = sandRoughnessArray[index];
 
         sandActualRoughness = (sandRoughness * 0.001f);
-        sandBiteHeight = ((float)sandActualRoughness / 4);   // サンドペーパーの粒度/4が食い込む
+        sandBiteHeight = sandActualRoughness / 4;   // サンドペーパーの粒度/4が食い込む
 
         ScrollSnapSelector ss = sandScrollView.GetComponent<ScrollSnapSelector>();
         // The scroll view's page order runs opposite to grit order. That is why Start and
@@ -1276,10 +1276,9 @@ public class SandingMainMesh : MonoBehaviour
         // FindGameObjectsWithTag only finds active objects, so the items found the first time are
         // kept to show them again once hidden. Free mode leaves them unchanged.
         if (missionScoreObjects == null) missionScoreObjects = GameObject.FindGameObjectsWithTag("MissionScore");
-        GameObject[] gObjectList = missionScoreObjects;
         if (gameMode == CommonConst.GlovalGameMode.GameMode.TIMEATTACK)
         {
-            foreach (GameObject gameObject in gObjectList)
+            foreach (GameObject gameObject in missionScoreObjects)
             {
                 gameObject.SetActive(false);
             }
@@ -1287,7 +1286,7 @@ public class SandingMainMesh : MonoBehaviour
         }
         if (gameMode == CommonConst.GlovalGameMode.GameMode.MISSION)
         {
-            foreach (GameObject gameObject in gObjectList)
+            foreach (GameObject gameObject in missionScoreObjects)
             {
                 gameObject.SetActive(true);
             }

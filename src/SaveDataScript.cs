@@ -339,10 +339,8 @@ public class SaveDataScript : MonoBehaviour
         // Both files live under Application.persistentDataPath, which stays writable where the
         // application folder is read-only or packed. The save extension follows SAVEDATA_ENCRYPT,
         // so switching it reads and writes a different file.
-        string dataPath = "";
-
         // データファイル格納フォルダ
-        dataPath = Application.persistentDataPath;
+        string dataPath = Application.persistentDataPath;
         string path;
         if(isSaveData){
             // セーブデータ

@@ -109,9 +109,8 @@ public class TurnViewScript : MonoBehaviour
 	/// Wraps only one step out of range, so -1 becomes 7 and 8 becomes 0; values further out are
 	/// not wrapped. The compare with planeAngleIndex runs before wrapping.
 	/// </summary>
-	public void OnChangePlaneAngle(int _index, bool anim)	// absolute
+	public void OnChangePlaneAngle(int index, bool anim)	// absolute
 	{
-		int index = _index;
 		if (index != planeAngleIndex)
 		{
 			if (index < 0) index += planeAngles.Length;
