@@ -487,17 +487,17 @@ public class SandingMainMesh : MonoBehaviour
         List<int> diffIds = new List<int>();    // 削る対象の頂点
         for (int i = 0; i < topIds.Length; i++)
         {
-            Vector3 tId = metalMeshScript.GetVertex(topIds[i]);
+            Vector3 checkVertex = metalMeshScript.GetVertex(topIds[i]);
             // 水平距離計算
-            Vector2 topVector = new Vector2(centerTopVector.x, centerTopVector.z);
-            Vector2 checkVector = new Vector2(tId.x, tId.z);
+            Vector2 centerVector = new Vector2(centerTopVector.x, centerTopVector.z);
+            Vector2 checkVector = new Vector2(checkVertex.x, checkVertex.z);
             // 削る対象IDを決定
-            if (Vector2.Distance(topVector, checkVector) < 0.15f)
+            if (Vector2.Distance(centerVector, checkVector) < 0.15f)
             {
                 diffIds.Add(i);
                 // 最高値と最低値を決める
-                if (tId.y > ceil) { ceil = tId.y; }
-                if (tId.y < floor) { floor = tId.y; }
+                if (checkVertex.y > ceil) { ceil = checkVertex.y; }
+                if (checkVertex.y < floor) { floor = checkVertex.y; }
             }
         }
         // フィルターカットオフ計算
@@ -859,9 +859,9 @@ public class SandingMainMesh : MonoBehaviour
                 gameModeText.text = "TARGET : " + target;
             }
             int seconds = (int)timerSecond;
-            int clock = seconds / 60;
+            int mins = seconds / 60;
             seconds %= 60;
-            timerText.text = $"{clock:D2}:{seconds:D2}";
+            timerText.text = $"{mins:D2}:{seconds:D2}";
             timerDecimalText.text = $".{0:D2}";
             // スコア処理
             timeScore = (int)(timerSecond * 5f);
