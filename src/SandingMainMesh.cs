@@ -521,11 +521,11 @@ public class SandingMainMesh : MonoBehaviour
                 float x = (vert.x - centerTopVector.x) * Mathf.Cos(-rad) - (vert.z - centerTopVector.z) * Mathf.Sin(-rad);
                 float y = (vert.z - centerTopVector.z) * Mathf.Cos(-rad) + (vert.x - centerTopVector.x) * Mathf.Sin(-rad);
 
-                // The offset is multiplied by 100 and scaled so that 30 units span the whole
-                // texture, the same width as sandWidth. On a 256-pixel texture, an offset of 0.05
-                // becomes 0.05 * 100 * 256 / 30 ≈ 42.7 pixels from the center.
-                float xTex = x * 100 * sandTexture.width / 30.0f;
-                float yTex = y * 100 * sandTexture.height / 30.0f;
+                // The offset is multiplied by 100 and scaled so that sandWidth (30) units span the
+                // whole texture. On a 256-pixel texture, an offset of 0.05 becomes 0.05 * 100 * 256
+                // / 30 ≈ 42.7 pixels from the center.
+                float xTex = x * 100 * sandTexture.width / sandWidth;
+                float yTex = y * 100 * sandTexture.height / sandWidth;
 
                 // Adds half the texture size so that the hit vertex samples the middle of the
                 // texture instead of a corner.
